@@ -238,10 +238,10 @@ public class Database : MonoBehaviour
             }
 
             // 追加のものがあれば更新
-            if (schemas.Count > 0) {
-                // SQLite's ALTER TABLE ADD accepts only one column, so whether a statement naming
-                // two or more columns runs depends on SQLite itself.
-                sql = SqlBuilder.alter(model.TableName, schemas.ToArray());
+            foreach (Schema schema in schemas) {
+                // SQLite's ALTER TABLE ADD accepts only one column, so each missing column is added
+                // by a statement of its own.
+                sql = SqlBuilder.alter(model.TableName, new Schema[] { schema });
                 using (SQLiteQueryHelper updateHelper = createQuery(sql)) {
                     updateHelper.Query.Step();
                 }
@@ -318,7 +318,7 @@ public class Database : MonoBehaviour
         SQLiteDBAsyncHelper helper = new SQLiteDBAsyncHelper(UnityLibs.File.getFullPath(Master_db_File_Name),
             delegate(SQLiteAsync openedDb) {
                 DatabaseAsyncState state = DatabaseAsyncState.create(openedDb, sql, callback);
-                QueryStack.Instance.request(state);
+                QueryStack.QueryStack.Instance.request(state);
             }
         );
 

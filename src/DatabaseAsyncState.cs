@@ -46,20 +46,21 @@ public class DatabaseAsyncState : MonoBehaviour, QueryStack.IQuery
             state.Callback = new List<Database.DatabaseExecuteCallback>();
         }
 
-        // sqlStr is always empty here, so the sql argument is never queued and this branch always
-        // runs the callback at once and marks the state complete.
-        string sqlStr = string.Empty;
+        // Every statement of the list is queued in order, and the callback runs after the last one;
+        // an empty list runs the callback at once and marks the state complete.
 
         // SQLが空だったらSQLを入れない
-        if (sqlStr == string.Empty) {
+        if (sql.Count == 0) {
             if (callback != null) {
                 callback();
             }
             state.Completed = true;
             return state;
         } else {
-            state.Sql.Add(sqlStr);
-            state.Callback.Add(callback);
+            for (int i = 0; i < sql.Count; i++) {
+                state.Sql.Add(sql[i]);
+                state.Callback.Add(i == sql.Count - 1 ? callback : null);
+            }
         }
 
         return state;
