@@ -54,12 +54,7 @@ public class SQLiteQuery
     {
         command = db.Connection.CreateCommand();
         command.CommandText = sql;
-        try {
-            command.Prepare();
-        } catch {
-            command.Dispose();
-            throw;
-        }
+        command.Prepare();
     }
 
     /// <summary>

@@ -9,6 +9,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
+#pragma warning disable CS0660, CS0661 // == compares as the engine does; Equals stays the default
     /// <summary>
     /// Base of engine objects; a destroyed one compares equal to null, as in the engine.
     /// </summary>
@@ -49,17 +50,8 @@ namespace UnityEngine
         {
             return !(a == b);
         }
-
-        public override bool Equals(object other)
-        {
-            return base.Equals(other);
-        }
-
-        public override int GetHashCode()
-        {
-            return base.GetHashCode();
-        }
     }
+#pragma warning restore CS0660, CS0661
 
     public class Component : Object
     {
@@ -144,7 +136,7 @@ namespace UnityEngine
         /// <summary>
         /// The folder of the game's files; the host sets it.
         /// </summary>
-        public static string persistentDataPath { get; set; } = System.IO.Directory.GetCurrentDirectory();
+        public static string persistentDataPath { get; set; }
     }
 
     public static class Debug

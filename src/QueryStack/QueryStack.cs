@@ -37,15 +37,12 @@ namespace QueryStack
         }
 
         /// <summary>
-        /// Terminates the running query once it is complete, drops it once it is destroyed (aborted),
-        /// and then executes the next.
+        /// Terminates the running query once it is complete, then executes the next.
         /// </summary>
         private void Update()
         {
-            if (current != null && ((current as Object) == null || current.IsComplete)) {
-                if ((current as Object) != null) {
-                    current.terminate();
-                }
+            if (current != null && current.IsComplete) {
+                current.terminate();
                 queries.Remove(current);
                 current = null;
             }
