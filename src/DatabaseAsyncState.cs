@@ -31,7 +31,7 @@ public class DatabaseAsyncState : MonoBehaviour, QueryStack.IQuery
     /// <param name="sql">SQL</param>
     public static DatabaseAsyncState create(SQLiteAsync db, List<string> sql, Database.DatabaseExecuteCallback callback = null)
     {
-        // When instance_ is not null, state is reused and the db argument is ignored.
+        // When instance_ is not null, state is reused and the db argument is closed unused.
         DatabaseAsyncState state = instance_;
 
         // 初めてのクエリならオブジェクト作成し、DBを入れる
@@ -44,6 +44,8 @@ public class DatabaseAsyncState : MonoBehaviour, QueryStack.IQuery
             Db = db;
             state.Sql = new List<string>();
             state.Callback = new List<Database.DatabaseExecuteCallback>();
+        } else {
+            db.Close(closedState => { }, null);
         }
 
         // Every statement of the list is queued in order, and the callback runs after the last one;

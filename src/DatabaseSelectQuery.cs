@@ -17,6 +17,10 @@ public class DatabaseSelectQuery : MyMonoBehaviour, IQuery {
 		get; set;
 	}
 
+	IEnumerator Routine {
+		get; set;
+	}
+
 	public bool IsComplete {
 		get; private set;
 	}
@@ -33,11 +37,14 @@ public class DatabaseSelectQuery : MyMonoBehaviour, IQuery {
 	
 	public void execute() {
 		// Only the first statement in Sql is run; any further entries are ignored.
-		StartCoroutine( get( Sql[ 0 ] ) );
+		Routine = get( Sql[ 0 ] );
+		StartCoroutine( Routine );
 	}
 
 	public void abort() {
 		Logger.debug( "[DatabaseSelectQuery] Aborted" );
+		// Disposing the coroutine releases a query that is still open.
+		( Routine as IDisposable )?.Dispose();
 		suicide();
 	}
 

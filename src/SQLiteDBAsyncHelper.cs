@@ -20,5 +20,6 @@ public class SQLiteDBAsyncHelper : IDisposable {
 	}
 
 	public void Dispose() {
+		db.Close( state => { }, null );
 	}
 }

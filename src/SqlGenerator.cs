@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using System.Collections.Generic;
 
@@ -97,7 +98,7 @@ public class SqlGenerator
 		}
 
 		// 文字列に変換
-		return value.ToString();
+		return Convert.ToString(value, CultureInfo.InvariantCulture);
 	}
 
     /// <summary>
@@ -127,12 +128,12 @@ public class SqlGenerator
 
     private string getTypeText(string type)
     {
-        // Maps C# type names to SQLite affinities as written. Any other name throws, so the column
-        // info values must be strings with exactly these names.
-        if (type == "int" || type == "double") {
+        // Maps C# type names to SQLite affinities. Any other name throws, so the column info values
+        // must be strings with exactly these names.
+        if (type == "int" || type == "long") {
             return "INTEGER";
         }
-        if (type == "float" || type == "long") {
+        if (type == "float" || type == "double") {
             return "REAL";
         }
         if (type == "string") {

@@ -57,7 +57,8 @@ public class AsyncTests
     {
         TestHost.fresh();
         DatabaseSelectQuery select = PrefabFactory.create("Prefabs/Database/DatabaseSelectQuery", "DatabaseSelectQuery", null, true).GetComponent<DatabaseSelectQuery>();
-        SQLiteAsync connection = new SQLiteDBAsyncHelper(File.getFullPath("data.db")).DB;
+        SQLiteDBAsyncHelper helper = new SQLiteDBAsyncHelper(File.getFullPath("data.db"));
+        SQLiteAsync connection = helper.DB;
         DatabaseAsyncState state = DatabaseAsyncState.create(connection, new List<string> { SqlBuilder.begin() });
 
         string log = TestHost.log(() => {
@@ -69,6 +70,7 @@ public class AsyncTests
         Assert.Contains("[DatabaseAsyncState] => Abort", log);
         Assert.True(select == null);
         Assert.True(state == null);
-        connection.Close(closed => { }, null);
+        helper.Dispose();
+        Assert.ThrowsAny<System.InvalidOperationException>(() => connection.Query(SqlBuilder.begin(), (query, queryState) => { }));
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityLibs;
 using Xunit;
 
@@ -28,6 +29,14 @@ public class SqlTests
         Assert.Equal(4, database.count("gen"));
         run(SqlGenerator.createInstance("gen").drop().createQuery(db));
         Assert.False(database.exists("gen"));
+
+        run(SqlGenerator.createInstance("num").create(new Dictionary<string, object> { { "big", "long" }, { "ratio", "double" } }).createQuery(db));
+        run(SqlGenerator.createInstance("num").insert(new Dictionary<string, object> { { "big", 9007199254740993L }, { "ratio", 2.0 } }).createQuery(db));
+        using (SQLiteQueryHelper query = database.createQuery("SELECT big - 9007199254740990 AS low, ratio FROM num;")) {
+            query.Query.Step();
+            Assert.Equal(3, query.getValue("low"));
+            Assert.Equal(2.0, query.getValue("ratio"));
+        }
     }
 
     private static void run(SQLiteQuery query)
@@ -49,5 +58,14 @@ public class SqlTests
         Assert.Equal("WHERE a = 1 AND b <> 'Yg==' OR c IS NULL AND d <= 2 ", SqlBuilder.where(where));
         Option[] options = { new Option(Option.Type.Group, "a"), new Option(Option.Type.Order_Desc, "b"), new Option(Option.Type.Limit, 3), new Option(Option.Type.Offset, 6) };
         Assert.Equal("GROUP BY a ORDER BY b DESC LIMIT 3 OFFSET 6 ", SqlBuilder.option(options));
+
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try {
+            Assert.Equal("WHERE a = 1.5 ", SqlBuilder.where(new[] { new Column("a", 1.5, Column.ConditionType.Eq) }));
+            Assert.Equal("SELECT * FROM t  WHERE a = 1.5 ;", SqlGenerator.createInstance("t").select().and("a", SqlGenerator.Condition.Eq, 1.5).ToString());
+        } finally {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }

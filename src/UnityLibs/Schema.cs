@@ -19,6 +19,7 @@ namespace UnityLibs
 
         public Schema()
         {
+            Attributes = new Attribute[0];
         }
 
         public Schema(string type, string columnName, params Attribute[] attribute)
@@ -39,8 +40,6 @@ namespace UnityLibs
         /// </summary>
         public virtual string CreateSql
         {
-            // A Schema made with the parameterless constructor has null Attributes, and the
-            // foreach here then throws.
             get {
                 string attributes = string.Empty;
                 foreach (Attribute attribute in Attributes) {

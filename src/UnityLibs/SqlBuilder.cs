@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using UnityLibs;
 
 /// <summary>
@@ -153,12 +155,12 @@ namespace UnityLibs
             }
 
             if (value.GetType() == typeof(string)) {
-                // Only strings are encoded and quoted. Other values use ToString(), so a bool
-                // becomes True or False and a double uses the current culture's format.
+                // Only strings are encoded and quoted. Other values use the invariant culture's text,
+                // so a bool becomes True or False and a double keeps its decimal point.
                 return "'" + UnityLibs.TextBase64Factory.createEncoderForUTF8().encode((string)value) + "'";
             }
 
-            return value + string.Empty;
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
