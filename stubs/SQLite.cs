@@ -2,7 +2,6 @@
 // the work on to Microsoft.Data.Sqlite and writes no SQL of its own. SQLiteAsync has no worker
 // thread: each call does its work, then calls back.
 using System;
-using System.Collections.Generic;
 using Microsoft.Data.Sqlite;
 
 public static class SQLite

@@ -63,11 +63,10 @@ public static class TestHost
         return writer.ToString();
     }
 
-    public static Hero hero(Database db, string id, string name, int level)
+    public static void hero(Database db, string id, string name, int level)
     {
         Hero hero = new Hero { Id = id, Name = name, Level = level };
         db.insert(hero.TableName, hero.serialize().ToArray());
-        return hero;
     }
 }
 
