@@ -83,8 +83,7 @@ public class Database : MonoBehaviour
     /// <typeparam name="T">タイプ</typeparam>
     public T get<T>(Column[] where = null) where T : IModel, new()
     {
-        T model;
-        model = new T();
+        T model = new T();
 
         // LIMIT 1 keeps only one row; with no ORDER BY option, which row comes back when several
         // match is left to SQLite.
@@ -105,8 +104,7 @@ public class Database : MonoBehaviour
     /// <typeparam name="T">タイプ</typeparam>
     public void get<T>(Action<T> callback, Column[] where = null) where T : IModel, new()
     {
-        T model;
-        model = new T();
+        T model = new T();
 
         select(model.TableName, (ArrayList result) => {
             List<T> models = new List<T>();
@@ -315,7 +313,7 @@ public class Database : MonoBehaviour
         }
 
         //DBを開く
-        SQLiteDBAsyncHelper helper = new SQLiteDBAsyncHelper(UnityLibs.File.getFullPath(Master_db_File_Name),
+        new SQLiteDBAsyncHelper(UnityLibs.File.getFullPath(Master_db_File_Name),
             delegate(SQLiteAsync openedDb) {
                 DatabaseAsyncState state = DatabaseAsyncState.create(openedDb, sql, callback);
                 QueryStack.QueryStack.Instance.request(state);

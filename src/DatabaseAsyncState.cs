@@ -136,7 +136,7 @@ public class DatabaseAsyncState : MonoBehaviour, QueryStack.IQuery
             // Db becomes null after a close, so the file is reopened by path before the current
             // statement runs.
             if (Db == null) {
-                SQLiteDBAsyncHelper helper = new SQLiteDBAsyncHelper(
+                new SQLiteDBAsyncHelper(
                     File.getFullPath("data.db"),
                     delegate(SQLiteAsync openedDb) {
                     Db = openedDb;
