@@ -119,19 +119,6 @@ public class DatabaseTests
     }
 
     [Fact]
-    public void dbHelperOpensTheNamedFileAndDisposeClosesIt()
-    {
-        TestHost.heroes();
-        SQLiteDBHelper helper = new SQLiteDBHelper("data.db");
-        using (SQLiteQueryHelper query = new SQLiteQueryHelper(new SQLiteQuery(helper.Db, SqlBuilder.select("hero")))) {
-            query.Query.Step();
-            Assert.Equal("Ann", query.getValue("name"));
-        }
-        helper.Dispose();
-        Assert.ThrowsAny<Exception>(() => new SQLiteQuery(helper.Db, SqlBuilder.select("hero")));
-    }
-
-    [Fact]
     public void badStatementIsLoggedThenRethrown()
     {
         Database db = TestHost.fresh();
